@@ -63,6 +63,7 @@ public class DimensionalGateScript : MonoBehaviour {
 		}
 
 
+		PrimaryData.TimesRespeced++;
 		TownScript.SetResourceTextGlobal();
 		TextScript.ShowTempLabel("Dimension Orbs have been returned!", 2f);
 		respecEnabled = false;
@@ -395,15 +396,6 @@ public class DimensionalGateScript : MonoBehaviour {
 			if (i.isEternal())
 				newList.Add(i);
 		}
-		foreach (Item i in newList)
-		{
-			i.location = 2; //STORAGE
-			if (isRebirth == false && i._prefix == "Eternal" && i._suffix == "Time") 
-			{
-				i.bonusLevel += 1;
-				i.SetEquipmentValues();
-			}
-		}
 		// With the HeroKeeper statue, the four party slots are kept; their gear stays on them and
 		// is not harvested below.
 		List<HeroData> heroList = new List<HeroData>();
@@ -436,6 +428,15 @@ public class DimensionalGateScript : MonoBehaviour {
 						newList.Add(i);
 				}
 
+			}
+		}
+		foreach (Item i in newList)
+		{
+			i.location = 2; //STORAGE
+			if (isRebirth == false && i._prefix == "Eternal" && i._suffix == "Time") 
+			{
+				i.bonusLevel += 1;
+				i.SetEquipmentValues();
 			}
 		}
 			

@@ -2790,12 +2790,12 @@ public class EnemyData
             // The poison cap is lower for major bosses than for mini bosses. It is lower still for
             // the names checked below.
             e.MaxPoisonPercent = 0.2f;
-            if (e.name.Contains("Malus"))
+            if (enemyName.Contains("Malus"))
             {
                 // Malus is a much stronger major boss
                 e.MaxPoisonPercent = 0.1f;
             }
-            else if (e.name.Contains("Sea Drake"))
+            else if (enemyName.Contains("Sea Drake"))
             {
                 e.MaxPoisonPercent = 0.033f;
             }
@@ -2920,14 +2920,14 @@ public class EnemyData
                 for (int i = 0; i < PrimaryData.AllHeroesList().Count; i++)
                 {
                     // Contains("Dimensional Manipulation") also matches the II and III skill
-                    // names. A hero with III therefore gets 0.9 * 0.1 = 0.09 from this loop. Class
+                    // names, so the II test leaves out III. A hero with III gets 0.9 * 0.1 = 0.09. Class
                     // 18 and the base skill share one check, so such a hero is still reduced only
                     // once by it.
                     if (PrimaryData.AllHeroesList() [i].classNum == 18 || PrimaryData.AllHeroesList()[i].GemSkillName().Contains("Dimensional Manipulation"))
                     {
                         hpN *= 0.9f;
                     }
-                    if (PrimaryData.AllHeroesList()[i].GemSkillName().Contains("Dimensional Manipulation II"))
+                    if (PrimaryData.AllHeroesList()[i].GemSkillName().Contains("Dimensional Manipulation II") && !PrimaryData.AllHeroesList()[i].GemSkillName().Contains("Dimensional Manipulation III"))
                     {
                         hpN *= 0.5f;
                     }

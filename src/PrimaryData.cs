@@ -419,7 +419,8 @@ public class PrimaryData : MonoBehaviour
                     lvlscaler = 1;
                 }
                 // These snaps map a sub-boss area back to its main area's base (1, 4, 7, 10, 13),
-                // so only those five values reach the multiplier below.
+                // so only those five values reach the multiplier below. The Lake (18) has no idle
+                // enemy, so it snaps to the nearest area that has one, 17.
                 if (idleBaseLevel == 2 || idleBaseLevel == 3)
                     idleBaseLevel = 1;
                 if (idleBaseLevel == 5 || idleBaseLevel == 6)
@@ -430,6 +431,8 @@ public class PrimaryData : MonoBehaviour
                     idleBaseLevel = 10;
                 if (idleBaseLevel == 14 || idleBaseLevel == 15)
                     idleBaseLevel = 13;
+                if (idleBaseLevel == 18)
+                    idleBaseLevel = 17;
                 // Time mana per idle kill grows with dimension warps and with the area's tier. For
                 // example, 5 warps at base 4 gives 5 * 1.2 = 6, which becomes 6 / 10 * 0.2 = 0.12
                 // per enemy. With no warps it is 0.
@@ -635,7 +638,7 @@ public class PrimaryData : MonoBehaviour
                     _currentRunTimeMana.AddNumber(tm);
                 }
                 Debug.Log(realsecondsToIdle + " " + idleRate());
-                TextScript.ShowIdleText("~Idle Time: " + IdleNumber.FormatTimeB(secondsAFK / idleRate()) + capped + "~", text, g, tm, inBattle);
+                TextScript.ShowIdleText("~Idle Time: " + IdleNumber.FormatTimeB(secondsAFK) + capped + "~", text, g, tm, inBattle);
                 UnityEngine.Object.Destroy(enemyObject);
                 UnityEngine.Object.Destroy(enemyObject2);
                 // The rewards are saved at once, so a crash cannot hand them out twice or lose
@@ -1134,8 +1137,8 @@ public class PrimaryData : MonoBehaviour
             boostTimeText.text = IdleNumber.FormatTimeB(boostSecondsLeft);
             if (boostSecondsLeft <= 0)
             {
-                // When the ad boost ends, speed is reset to BaseBoost alone.
-                SpeedMultiplier = BaseBoost();
+                // When the ad boost ends, speed is recomputed from the remaining boosts.
+                SetBoost();
                 transform.Find("RightPanel").transform.Find("BoostButton").transform.Find("Text").transform.GetComponent<Text>().text = "Boost";
                 transform.Find("RightPanel").transform.Find("BoostButton").transform.Find("Text (1)").transform.GetComponent<Text>().text = "Ready";
             }
@@ -1422,8 +1425,8 @@ public class PrimaryData : MonoBehaviour
             // Portal rewards are 30 times the first enemy's gold, for both gold and time mana.
             DWGold = Battle.enemies.First().gold.toDouble() * 30;
             DWTimeMana = Battle.enemies.First().gold.toDouble() * 30;
-            // Autosaves at the first stage of each level above 2.
-            if (currentLevel > 2 && currentSublevel == 1)
+            // Autosaves at the first stage of each level above 2 (past any statue-skipped stages).
+            if (currentLevel > 2 && currentSublevel == (Level.level == 18 ? 1 : 1 + TempleTimeScript.StageSkipNumber()))
             {
                 SaveData s = new SaveData();
                 s.Save();
@@ -1463,7 +1466,7 @@ public class PrimaryData : MonoBehaviour
             GameObject.Find("ImageLastLevel").transform.GetComponent<Image>().color = new Color(0f / 255f, 0f / 255f, 0f / 255f, 0f / 255f);
             GameObject.Find("ImageLastLevel").transform.Find("Text").transform.GetComponent<Text>().text = string.Empty;
         }
-        if (currentLevel < Level.currentHighest)
+        if (currentLevel < Level.currentHighest && GameObject.Find("ImageNextLevel") != null)
         {
             GameObject.Find("ImageNextLevel").transform.GetComponent<Image>().color = new Color(255f / 255f, 255f / 255f, 255f / 255f, 255f / 255f);
         }
@@ -1571,7 +1574,7 @@ public class PrimaryData : MonoBehaviour
     {
         if (Level.isMiniBoss())
         {
-            if (Battle.livingEnemies().Count() == 0 || Battle.enemies.Where(x => !x.currentHealth.IsGreaterThanOrEqualTo(1)).Count() == 0)
+            if (Battle.livingEnemies().Count() == 0 || Battle.enemies.Where(x => !x.currentHealth.IsGreaterThanOrEqualTo(1)).Count() > 0)
                 return;
         }
         if (escaping)
@@ -1981,7 +1984,7 @@ public class PrimaryData : MonoBehaviour
         }
         else if (AlternateTimeline.HasTimeline(5))
         {
-            transform.Find("TimelineOverlay").transform.GetComponent<Image>().color = new Color(25f / 100, 75f / 100, 25f, 40f / 100);
+            transform.Find("TimelineOverlay").transform.GetComponent<Image>().color = new Color(25f / 100, 75f / 100, 25f / 100, 40f / 100);
             foreach (HeroScript h in Battle.livingHeroes())
             {
                 h.AddStatusEffect(new StatusEffect(2));

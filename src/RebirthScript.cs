@@ -81,16 +81,6 @@ public class RebirthScript : MonoBehaviour
 			}
 		}
 
-		foreach (Item i in AlreadyInStorage) {
-			i.location = 2;
-			// Only Eternal/Time items gain a bonus level on each rebirth. SetEquipmentValues
-			// recomputes their stats from it.
-			if (i._prefix == "Eternal" && i._suffix == "Time") {
-				i.bonusLevel++;
-				i.SetEquipmentValues ();
-			}
-		}
-
 		List<HeroData> alreadyPreserved = new List<HeroData>();
 
 		if (PrimaryData.StatueLevelHeroKeeper > 0) {
@@ -150,6 +140,16 @@ public class RebirthScript : MonoBehaviour
 						AlreadyInStorage.Add (i);
 					}
 				}
+			}
+		}
+
+		foreach (Item i in AlreadyInStorage) {
+			i.location = 2;
+			// Only Eternal/Time items gain a bonus level on each rebirth. SetEquipmentValues
+			// recomputes their stats from it.
+			if (i._prefix == "Eternal" && i._suffix == "Time") {
+				i.bonusLevel++;
+				i.SetEquipmentValues ();
 			}
 		}
 

@@ -169,13 +169,13 @@ public class TownScript : MonoBehaviour
         // until then every other building stays closed.
         if (objectClicked)
             return;
-        objectClicked = true;
 
-        // Storage also opens the inventory panel. It goes through ClickInventory, which returns at
-        // once because objectClicked was just set, and then Resources.Load("Storage") below
-        // creates the storage building prefab as well.
+        // Storage also opens the storage item panel. It goes through ClickInventory before
+        // objectClicked is set (ClickInventory returns at once while it is), and then
+        // Resources.Load("Storage") below creates the storage building prefab as well.
         if (building == "Storage")
             ClickInventory(true);
+        objectClicked = true;
 
         // The four item shops share one prefab and are told apart by the init type below: 1 for
         // weapon, 2 for armor, 3 for potion, 4 for accessory.
@@ -1110,9 +1110,8 @@ public class TownScript : MonoBehaviour
             // Timeline B's overlay replaces A's only when B has a colour of its own.
             if (AlternateTimeline.timelineB.TownOverlayColor() != Color.clear)
                 transform.Find("TimelineOverlay").transform.GetComponent<Image>().color = AlternateTimeline.timelineB.TownOverlayColor();
-            // If only timeline B is set, the text starts with ", " because timelineText is still
-            // empty at that point.
-            timelineText = timelineText + ", " + AlternateTimeline.timelineB.TimelineShortDescription();
+            // The ", " separator is used only when timeline A's text comes first.
+            timelineText = (timelineText == string.Empty ? "" : timelineText + ", ") + AlternateTimeline.timelineB.TimelineShortDescription();
         }
 
         if (timelineText != string.Empty)

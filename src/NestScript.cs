@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The dragons' building; it stays shut while unlocked is false.
+public class NestScript : HeroBuilding<NestScript>
+{
+    public static bool unlocked;
+}

@@ -1,0 +1,71 @@
+// Test base: builds the scenes as the example host does, with a fresh save folder and a fresh new game per test.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+    static bool scenesHooked;
+    protected readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("GAME_DATA", saveDir);
+        if (!scenesHooked)
+        {
+            scenesHooked = true;
+            SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                var canvas = new GameObject("Canvas");
+                if (scene.buildIndex == 1) canvas.AddComponent<TownScript>();
+                if (scene.buildIndex == 2) canvas.AddComponent<PrimaryData>();
+            };
+        }
+        EngineHost.Reset();
+        TownScript.firstLoad = true;
+        TownScript.objectClicked = TownScript.mapClicked = TownScript.invClicked = TownScript.heroClicked = TownScript.clickBlocked = false;
+        AchievementsScript.Clicked = GemConfirmScript.GemClicked = false;
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(saveDir)) Directory.Delete(saveDir, true);
+    }
+
+    /// <summary>Loads a scene and runs one frame, as the example host does.</summary>
+    protected static void Load(int scene)
+    {
+        SceneManager.LoadScene(scene);
+        EngineHost.Frame(0.1f);
+    }
+
+    /// <summary>The first active object carrying T, as the example host presses it.</summary>
+    protected static T Find<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().First();
+    }
+
+    /// <summary>The texts of the active objects whose path ends with the given name.</summary>
+    protected static string[] Texts(string pathEnd)
+    {
+        return EngineHost.AllObjects().Where(g => EngineHost.Path(g).EndsWith(pathEnd))
+            .Select(g => g.GetComponent<Text>().text).ToArray();
+    }
+
+    /// <summary>A new game in the town with the starting hero hired into slot 1.</summary>
+    protected static void TownWithHero()
+    {
+        Load(1);
+        TownScript.GlobalClickBuilding("TavernPrefab");
+        Find<TavernScript>().ClickHero(0);
+        Find<CloseButtonScript>().ClickClose();
+        EngineHost.Run(1.5f);
+    }
+}

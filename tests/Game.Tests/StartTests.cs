@@ -1,0 +1,14 @@
+using UnityEngine;
+using Xunit;
+
+public class StartTests : GameTest
+{
+    [Fact]
+    public void NewGameStartsInTownWith500Gold()
+    {
+        Load(1);
+        Assert.Equal(500, PrimaryData._gold.toDouble());
+        Assert.Equal("500", Texts("Gold/Text")[0]);
+        Assert.NotNull(Object.FindObjectsOfType<TownScript>()[0]);
+    }
+}
