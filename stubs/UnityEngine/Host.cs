@@ -41,7 +41,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             foreach (var f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (f.GetValue(c) == null && f.FieldType.IsClass && f.FieldType.IsSerializable && !f.FieldType.IsAbstract && f.FieldType != typeof(string) && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                if (f.GetValue(c) == null && f.FieldType.IsClass && f.FieldType.IsDefined(typeof(SerializableAttribute), false) && !f.FieldType.IsAbstract && f.FieldType != typeof(string) && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
                     f.SetValue(c, Activator.CreateInstance(f.FieldType));
             return c;
         }

@@ -68,4 +68,23 @@ public abstract class GameTest : IDisposable
         Find<CloseButtonScript>().ClickClose();
         EngineHost.Run(1.5f);
     }
+
+    /// <summary>TownWithHero, then the map and a battle in the given area (Start has run).</summary>
+    protected static PrimaryData BattleWithHero(string area)
+    {
+        TownWithHero();
+        Find<TownScript>().ClickLeaveTown();
+        Find<MapScript>().ClickArea(area);
+        EngineHost.Frame(0.1f);
+        return Find<PrimaryData>();
+    }
+
+    /// <summary>A second session of the game on the same save folder: the scene is rebuilt and the save loaded.</summary>
+    protected static void Restart()
+    {
+        EngineHost.Reset();
+        TownScript.firstLoad = true;
+        TownScript.objectClicked = TownScript.mapClicked = TownScript.invClicked = TownScript.heroClicked = TownScript.clickBlocked = false;
+        Load(1);
+    }
 }

@@ -11,4 +11,14 @@ public class StartTests : GameTest
         Assert.Equal("500", Texts("Gold/Text")[0]);
         Assert.NotNull(Object.FindObjectsOfType<TownScript>()[0]);
     }
+
+    [Fact]
+    public void HiredHeroFightsInTheForestByItself()
+    {
+        PrimaryData battle = BattleWithHero("Forest");
+        Assert.StartsWith("Forest, Lvl 1.", Texts("TextLocationName")[0]);
+        battle.AutoButtonClick();
+        EngineHost.Run(20);
+        Assert.True(Stats.TotalKills > 0);
+    }
 }
