@@ -19,6 +19,8 @@ static class Program
         {
             var canvas = new GameObject("Canvas");
             if (scene.buildIndex == 1) canvas.AddComponent<TownScript>();
+            // The town's building animation carries the skip button's script (the scene is not written; this is its one object).
+            if (scene.buildIndex == 1) canvas.transform.Find("BuildingAnimation").gameObject.AddComponent<BuildingSkipScript>();
             if (scene.buildIndex == 2) canvas.AddComponent<PrimaryData>();
         };
         Run(() => { SceneManager.LoadScene(1); EngineHost.Frame(0.1f); });
@@ -41,7 +43,8 @@ static class Program
     static void Command(string[] words)
     {
         if (words[0] == "wait") { EngineHost.Run(float.Parse(words[1], CultureInfo.InvariantCulture)); return; }
-        if (words[0] == "pause" || words[0] == "resume") { EngineHost.Pause(words[0] == "pause"); return; }
+        if (words[0] == "pause") { EngineHost.Pause(true); return; }
+        if (words[0] == "resume") { EngineHost.Pause(false); EngineHost.Frame(0.1f); return; }
         int dot = words[0].LastIndexOf('.');
         if (dot < 0) throw new Exception("unknown command " + words[0]);
         string typeName = words[0].Substring(0, dot), methodName = words[0].Substring(dot + 1);

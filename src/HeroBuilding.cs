@@ -51,6 +51,7 @@ public class HeroBuilding<T> : MonoBehaviour where T : HeroBuilding<T>
             if (party[slot - 1] == null)
             {
                 TownScript.SetHero(hero, slot);
+                TextScript.ShowTempLabel(hero.characterName + " joined your party in slot " + slot + ".", 1.5f);
                 return;
             }
         }

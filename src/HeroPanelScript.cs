@@ -10,7 +10,7 @@ public class HeroPanelScript : MonoBehaviour
     {
         Show("TextName", "Hero " + slot + ": " + hero.characterName);
         Show("TextClass", "Lv. " + (int)hero.Level + " " + hero.characterClass);
-        Show("TextStats", "Health: " + hero.currentHealth.StringVersionC() + "/" + hero.maxHealth.StringVersionC() +
+        Show("TextStats", "Health: " + hero.maxHealth.StringVersionC() +
             "\nAttack: " + hero.TotalCurrentAttack().StringVersionC() + "\nDefense: " + hero.Defense().StringVersionC());
         Show("TextEquipment", "Weapon: " + ItemName(hero.weapon) + "\nArmor: " + ItemName(hero.armor) + "\nHelmet: " + ItemName(hero.helmet));
     }

@@ -1,11 +1,16 @@
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
 
-// The player's inventory (shown by InventoryPrefab).
-public class InventoryScript
+// The player's inventory. The component is the item panel of InventoryPrefab and StoragePrefab
+// (TownScript.ClickInventory), listing the inventory or the storage.
+public class InventoryScript : MonoBehaviour
 {
     public static List<Item> inventory = new List<Item>();
     // Raised to 25 or 50 with gems in the store (IAPScript).
     public static int maxInventorySize = 15;
+    bool closeClicked = false;
 
     /// <summary>
     /// Adds the item; a full inventory sends it to storage instead, and with showLabel the player
@@ -22,5 +27,25 @@ public class InventoryScript
         }
         item.location = 1; // INVENTORY
         inventory.Add(item);
+    }
+
+    void Start()
+    {
+        bool storage = name.StartsWith("StoragePrefab");
+        List<Item> items = storage ? StorageScript.inventory : inventory;
+        transform.Find("TextItems").GetComponent<Text>().text = (storage ? "Storage: " + items.Count : "Inventory: " + items.Count + "/" + maxInventorySize)
+            + string.Concat(items.Select(i => "\n" + i.Name()));
+    }
+
+    // Closes like CloseButtonScript, but frees ClickInventory (invClicked) instead of the buildings.
+    public void ClickClose()
+    {
+        SoundEffectScript.PlayClose();
+        if (closeClicked)
+            return;
+        closeClicked = true;
+        GetComponent<Animator>().SetTrigger("Close");
+        Destroy(gameObject, 1.0f);
+        TownScript.invClicked = false;
     }
 }

@@ -1311,7 +1311,7 @@ public class PrimaryData : MonoBehaviour
     {
         if (WheelBoost >= maxWheelBoost())
             return;
-        WheelBoost += .1f;
+        WheelBoost = Math.Min(WheelBoost + .1f, maxWheelBoost());
         SetBoost();
         UpdateBoostWheel();
     }
@@ -1848,10 +1848,11 @@ public class PrimaryData : MonoBehaviour
         // The stage starts past any statue-skipped stages, except area 18.
         currentLevel = MapScript.targetLevel;
         currentSublevel = (1 + TempleTimeScript.StageSkipNumber());
-        if (Level.level == 18)
+        // SetLevel runs further down, so Level.level still holds the last battle's area here.
+        if (MapScript.target == "Lake")
             currentSublevel = 1;
 
-        if (Level.level == 17 && !loadedInBattle)
+        if (MapScript.target == "Endless" && !loadedInBattle)
             EndlessDungeonScript.TimeLastAttemptStarted = dateTimeAtSceneLoad;
 
         SetResourceText();

@@ -280,6 +280,8 @@ public class RebirthScript : MonoBehaviour
 			}
 		}
 
+		// The Temple window set objectClicked; the reloaded town must not stay blocked by it.
+		TownScript.objectClicked = false;
 		new SaveData().Save ();
 
 		PrimaryData.dateTimeAtSceneLoad = PrimaryData.dateTimeAtSceneLoad.AddSeconds(Time.timeSinceLevelLoad);

@@ -24,13 +24,23 @@ public abstract class GameTest : IDisposable
             {
                 var canvas = new GameObject("Canvas");
                 if (scene.buildIndex == 1) canvas.AddComponent<TownScript>();
+                if (scene.buildIndex == 1) canvas.transform.Find("BuildingAnimation").gameObject.AddComponent<BuildingSkipScript>();
                 if (scene.buildIndex == 2) canvas.AddComponent<PrimaryData>();
             };
         }
+        ResetSession();
+        AchievementsScript.Clicked = GemConfirmScript.GemClicked = false;
+        TownScript.firstRebirthPoints = TownScript.justRebirthed = TownScript.justDimensionWarped = TownScript.justUnlockedDragon = false;
+        TownScript.vetsResting = TownScript.showAchievementExclam = false;
+        TownScript.BossNumBeaten = -1;
+    }
+
+    // What a new process of the game starts with: no scene, the first load still to come, no window open.
+    static void ResetSession()
+    {
         EngineHost.Reset();
         TownScript.firstLoad = true;
         TownScript.objectClicked = TownScript.mapClicked = TownScript.invClicked = TownScript.heroClicked = TownScript.clickBlocked = false;
-        AchievementsScript.Clicked = GemConfirmScript.GemClicked = false;
     }
 
     public void Dispose()
@@ -82,9 +92,7 @@ public abstract class GameTest : IDisposable
     /// <summary>A second session of the game on the same save folder: the scene is rebuilt and the save loaded.</summary>
     protected static void Restart()
     {
-        EngineHost.Reset();
-        TownScript.firstLoad = true;
-        TownScript.objectClicked = TownScript.mapClicked = TownScript.invClicked = TownScript.heroClicked = TownScript.clickBlocked = false;
+        ResetSession();
         Load(1);
     }
 }
