@@ -14,8 +14,8 @@ public class HeroBuilding<T> : MonoBehaviour where T : HeroBuilding<T>
     public static int DrinkLevel = 1;
     public static int FoodLevel = 1;
     public static int StoolLevel = 1;
-    // Only a timer: TownScript and PrimaryData count it down.
-    public static float secondsToNewHeroes;
+    // Counted down by TownScript and PrimaryData; 0 after a rebirth. A new game starts a full wait away.
+    public static float secondsToNewHeroes = 30 * 60;
 
     // Bed level 1 holds 4 heroes, each further level one more.
     public static int MaxBeds()

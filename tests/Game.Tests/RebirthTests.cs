@@ -45,6 +45,9 @@ public class RebirthTests : GameTest
         Assert.True(File.Exists(Path.Combine(saveDir, "save1.json")));
         Assert.Equal("Time Warp", Texts("StoryPrefab(Clone)/Title")[0]);
         Assert.False(TownScript.objectClicked); // the reloaded town's buildings open again
+        TownScript.GlobalClickBuilding("TavernPrefab"); // a new hero waits in the emptied Tavern
+        EngineHost.Frame(0.1f);
+        Assert.Equal("Beds: 1/4", Texts("TextHeroes")[0].Split('\n')[0]);
     }
 
     [Fact]
