@@ -26,9 +26,10 @@ public class TempleTimeScript
         return PrimaryData.StatueLevelSkip;
     }
 
+    // Every gold reward passes through here, so the achievements' bonus (AchievementsScript.SetMultipliers) applies with it.
     public static double StatueGoldMultiplier(int statueLevel)
     {
-        return 1 + 0.1 * statueLevel;
+        return (1 + 0.1 * statueLevel) * AchievementsScript.GoldMultiplier;
     }
 
     // Fraction of TP and level a kept hero retains on rebirth: 25% a level, at most all of it.

@@ -184,6 +184,22 @@ public class TownTests : GameTest, IDisposable
         Assert.False(TownScript.showAchievementExclam);
     }
 
+    [Fact]
+    public void AMetAchievementRaisesTheMarkOnceAndAllGold()
+    {
+        Load(1);
+        GameObject mark = Town("AchievementsButton").Find("Exclam").gameObject;
+        mark.SetActive(false);
+        Stats.TotalKills = 100;
+        AchievementsScript.OtherAchievementCheck(); // as PostStart calls them
+        AchievementsScript.SetMultipliers();
+        Assert.True(mark.activeSelf);
+        Assert.Equal(1.05, TempleTimeScript.StatueGoldMultiplier(0), 6);
+        mark.SetActive(false);
+        AchievementsScript.OtherAchievementCheck();
+        Assert.False(mark.activeSelf);
+    }
+
     // Rules (issue 3): away time, the party on return, the story order, timeline effects.
 
     [Fact]
