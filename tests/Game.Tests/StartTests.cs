@@ -1,17 +1,9 @@
 using UnityEngine;
 using Xunit;
 
+// The README's first session (issue 2); the new game's town itself is TownTests' first test.
 public class StartTests : GameTest
 {
-    [Fact]
-    public void NewGameStartsInTownWith500Gold()
-    {
-        Load(1);
-        Assert.Equal(500, PrimaryData._gold.toDouble());
-        Assert.Equal("500", Texts("Gold/Text")[0]);
-        Assert.NotNull(Object.FindObjectsOfType<TownScript>()[0]);
-    }
-
     [Fact]
     public void HiredHeroFightsInTheForestByItself()
     {
