@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Achievements are milestones of the recorded stats; each one met adds 5% to GoldMultiplier.
+/// Achievements are milestones of the recorded stats; each one met adds 5% to GoldMultiplier and
+/// 0.05 to BoostBonus (Settings.BoostBonus).
 /// The MonoBehaviour part lives on AchievementsPrefab and lists them.
 /// </summary>
 public class AchievementsScript : MonoBehaviour
@@ -13,6 +14,7 @@ public class AchievementsScript : MonoBehaviour
     // Milestones met at the last check; kept in the save so only new ones raise the exclamation mark.
     public static int achievementCount;
     public static double GoldMultiplier = 1;
+    public static float BoostBonus;
 
     static readonly string[] names = { "Defeat 100 enemies", "Defeat 10,000 enemies", "Complete 10 runs", "Complete 100 runs", "Reach the Graveyard", "Reach the Volcano" };
 
@@ -24,7 +26,9 @@ public class AchievementsScript : MonoBehaviour
 
     public static void SetMultipliers()
     {
-        GoldMultiplier = 1 + 0.05 * Met().Count(m => m);
+        int met = Met().Count(m => m);
+        GoldMultiplier = 1 + 0.05 * met;
+        BoostBonus = 0.05f * met;
     }
 
     public static void OtherAchievementCheck()
@@ -39,7 +43,7 @@ public class AchievementsScript : MonoBehaviour
     {
         bool[] met = Met();
         transform.Find("Text").GetComponent<Text>().text = string.Join("\n", names.Select((n, i) => (met[i] ? "[X] " : "[ ] ") + n))
-            + "\n\nGold bonus: +" + Mathf.RoundToInt((float)(GoldMultiplier - 1) * 100) + "%";
+            + "\n\nGold bonus: +" + Mathf.RoundToInt((float)(GoldMultiplier - 1) * 100) + "%, boost bonus: +" + BoostBonus.ToString("0.00") + "x";
     }
 
     public void ClickClose()

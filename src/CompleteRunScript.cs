@@ -67,10 +67,8 @@ public class CompleteRunScript : MonoBehaviour
             StorageScript.AddItem(item);
         foreach (HeroData h in PrimaryData.HeroList())
         {
-            h.currentXP.AddNumber(h.currentRunXP);
+            h.AddXP(h.currentRunXP);
             h.currentRunXP = new IdleNumber(0);
-            while (h.currentXP.IsGreaterThanOrEqualTo(h.XPToLevel()))
-                h.LevelUp(false, true, true);
         }
         PrimaryData._currentRunGold = new IdleNumber(0);
         PrimaryData._currentRunTimeMana = new IdleNumber(0);

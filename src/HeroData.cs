@@ -144,6 +144,14 @@ public class HeroData
             currentHealth = new IdleNumber(maxHealth);
     }
 
+    // Adds XP and takes every level it pays for, so one large grant can give several levels.
+    public void AddXP(IdleNumber xp)
+    {
+        currentXP.AddNumber(xp);
+        while (currentXP.IsGreaterThanOrEqualTo(XPToLevel()))
+            LevelUp(false, true, true);
+    }
+
     public void LevelToLevel(int level)
     {
         Level = level;

@@ -47,13 +47,13 @@ public class SaveData
             "AllTimeVolcanoHighStage TotalSecondsPlayed totalRuns TotalKills totalGPEarned totalTimeManaSpent highDamageNumber " +
             "highDamageclass RatingClicked ClassesUsed",
         "Settings: AutoBattle BossPause HideDamage AutoNextArea PermBoostPurchased PermBoostOn GoldBoostPurchased AutoSell " +
-            "AutoSellRare AutoSellLegendary AutoSellNumber AutoSellRareNumber AutoSellLegendaryNumber Volume BoostBonusValue",
+            "AutoSellRare AutoSellLegendary AutoSellNumber AutoSellRareNumber AutoSellLegendaryNumber Volume",
         "AlternateTimeline: currentTimelineA currentTimelineB",
         "EndlessDungeonScript: AllTimeHighLevel TimeLastAttemptStarted",
-        "MapScript: target targetLevel",
+        "MapScript: target",
         "AchievementsScript: achievementCount",
         "WhatsNew: lastVersionShown",
-        "Level: level currentHighest",
+        "Level: level",
     };
     // Heroes that are also in a building's list, saved as their index in PrimaryData.AllHeroesList() (-1 none).
     static readonly string[] HeroRefs = { "PrimaryData.hero1", "PrimaryData.hero2", "PrimaryData.hero3", "PrimaryData.hero4", "TrainingScript.hero1", "TrainingScript.hero2" };

@@ -18,12 +18,11 @@ public class Settings : MonoBehaviour
     public static bool AutoSell, AutoSellRare, AutoSellLegendary;
     public static int AutoSellNumber, AutoSellRareNumber, AutoSellLegendaryNumber;
     public static float Volume = 1;
-    // Added to the speed while any boost is active (PrimaryData.BaseBoost).
-    public static float BoostBonusValue = 0;
 
+    // Added to the speed while any boost is active (PrimaryData.BaseBoost): the achievements' bonus.
     public static float BoostBonus()
     {
-        return BoostBonusValue;
+        return AchievementsScript.BoostBonus;
     }
 
     public static void SetVolume()

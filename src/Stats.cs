@@ -17,7 +17,7 @@ public class Stats
     public static double totalRuns;
     public static double TotalKills;
     public static double totalGPEarned;      // added by CompleteRunScript when a run pays out
-    public static double totalTimeManaSpent; // added by the Temple
+    public static double totalTimeManaSpent; // time mana ever spent (opens the Temple)
     public static double highDamageNumber;
     public static string highDamageclass = string.Empty;
     public static bool RatingClicked;

@@ -11,7 +11,6 @@ public class TavernScript : HeroBuilding<TavernScript>
             return;
         HeroData hero = new HeroData();
         hero.SetClass(0, false);
-        hero.Refresh();
         Heroes.Add(hero);
         secondsToNewHeroes = 30 * 60;
     }

@@ -8,11 +8,6 @@ public class TextScript : MonoBehaviour
     // The object a tutorial text points at (its "Highlight" child is lit while the tutorial shows).
     public GameObject target;
 
-    // A TimeSyncPrefab keeps its arguments so ClickRetry can process the away time once the clock syncs.
-    public DateTime syncTime;
-    public bool syncInBattle, syncResumed;
-    public GameObject syncCaller;
-
     public void SetTutorialText(string text, GameObject target)
     {
         this.target = target;
@@ -99,29 +94,10 @@ public class TextScript : MonoBehaviour
         Destroy(dmg, 1f);
     }
 
+    // The clock could not be synced: the away time since then waits for a later sync.
     public static void ShowTimeSyncPrefab(DateTime time, bool inBattle, bool resumed, GameObject caller)
     {
-        GameObject w = AddToCanvas("TimeSyncPrefab");
-        SetText(w, "Text", "The clock could not be synced, so time away since " + time.ToString("g") + " is not counted yet. Tap Retry to try again.");
-        TextScript s = w.GetComponent<TextScript>();
-        s.syncTime = time;
-        s.syncInBattle = inBattle;
-        s.syncResumed = resumed;
-        s.syncCaller = caller;
-    }
-
-    /// <summary>
-    /// Retries the sync; on success the away time is processed as the caller would have done: on a
-    /// resume always, on a load only when the stored load time was itself synced.
-    /// </summary>
-    public void ClickRetry()
-    {
-        if (!IdleTime.SetTime())
-            return;
-        PrimaryData.dateTimeAtSceneLoad = IdleTime.GetTime();
-        if (syncResumed || TownScript.LoadTimeSynced)
-            PrimaryData.ProcessAwayTime(syncInBattle, syncTime, syncCaller);
-        Destroy(gameObject);
+        SetText(AddToCanvas("TimeSyncPrefab"), "Text", "The clock could not be synced, so time away since " + time.ToString("g") + " is not counted yet.");
     }
 
     static void Label(string prefab, string text, float seconds)

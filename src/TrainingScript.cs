@@ -34,16 +34,7 @@ public class TrainingScript
 
     static void Train(HeroData hero, float seconds)
     {
-        if (hero == null || seconds <= 0)
-            return;
-        hero.currentXP.AddNumber(seconds * BuilderScript.TrainingLevel);
-        bool leveled = false;
-        while (hero.currentXP.IsGreaterThanOrEqualTo(hero.XPToLevel()))
-        {
-            hero.LevelUp(false, true, true);
-            leveled = true;
-        }
-        if (leveled)
-            hero.CalculateStats();
+        if (hero != null && seconds > 0)
+            hero.AddXP(new IdleNumber(seconds * BuilderScript.TrainingLevel));
     }
 }

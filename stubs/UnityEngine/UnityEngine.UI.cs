@@ -22,7 +22,6 @@ namespace UnityEngine.UI
 
     public class Button : Behaviour
     {
-        public bool interactable = true;
     }
 
     public class Dropdown : Behaviour
@@ -36,7 +35,6 @@ namespace UnityEngine.UI
         public int value;
         public List<OptionData> options = new List<OptionData>();
         public void AddOptions(List<string> texts) { options.AddRange(texts.Select(t => new OptionData(t))); }
-        public void ClearOptions() { options.Clear(); value = 0; }
         internal override Component Copy()
         {
             var d = (Dropdown)base.Copy();

@@ -137,7 +137,7 @@ public class BoostTests : GameTest
         float christmas = IdleTime.IsChristmas() ? 1 : 0;
         Assert.Equal(1 + christmas, p.BaseBoost());
         Settings.PermBoostPurchased = true;
-        Settings.BoostBonusValue = .5f;
+        AchievementsScript.BoostBonus = .5f;
         p.ClickSettings();
         Find<Settings>().TogglePermBoost();
         Assert.Equal(2.5f + christmas, PrimaryData.SpeedMultiplier);

@@ -195,6 +195,7 @@ public class TownTests : GameTest, IDisposable
         AchievementsScript.SetMultipliers();
         Assert.True(mark.activeSelf);
         Assert.Equal(1.05, TempleTimeScript.StatueGoldMultiplier(0), 6);
+        Assert.Equal(0.05f, Settings.BoostBonus());
         mark.SetActive(false);
         AchievementsScript.OtherAchievementCheck();
         Assert.False(mark.activeSelf);
