@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 // The panel of a party hero, opened from the town's hero slots.
-public class HeroPanelScript : MonoBehaviour
+public class HeroPanelScript : PanelScript
 {
-    bool closeClicked = false;
-
     public void SetData(HeroData hero, int slot)
     {
         Show("TextName", "Hero " + slot + ": " + hero.characterName);
@@ -25,15 +23,9 @@ public class HeroPanelScript : MonoBehaviour
         return item == null ? "None" : item.Name();
     }
 
-    // Closes like CloseButtonScript, but frees the hero slots (heroClicked) instead of the buildings.
-    public void ClickClose()
+    // Frees the hero slots (heroClicked).
+    protected override void Closed()
     {
-        SoundEffectScript.PlayClose();
-        if (closeClicked)
-            return;
-        closeClicked = true;
-        GetComponent<Animator>().SetTrigger("Close");
-        Destroy(gameObject, 1.0f);
         TownScript.heroClicked = false;
     }
 }

@@ -5,12 +5,11 @@ using UnityEngine.UI;
 
 // The player's inventory. The component is the item panel of InventoryPrefab and StoragePrefab
 // (TownScript.ClickInventory), listing the inventory or the storage.
-public class InventoryScript : MonoBehaviour
+public class InventoryScript : PanelScript
 {
     public static List<Item> inventory = new List<Item>();
     // Raised to 25 or 50 with gems in the store (IAPScript).
     public static int maxInventorySize = 15;
-    bool closeClicked = false;
 
     /// <summary>
     /// Adds the item; a full inventory sends it to storage instead, and with showLabel the player
@@ -37,15 +36,9 @@ public class InventoryScript : MonoBehaviour
             + string.Concat(items.Select(i => "\n" + i.Name()));
     }
 
-    // Closes like CloseButtonScript, but frees ClickInventory (invClicked) instead of the buildings.
-    public void ClickClose()
+    // Frees ClickInventory (invClicked), which nothing else clears.
+    protected override void Closed()
     {
-        SoundEffectScript.PlayClose();
-        if (closeClicked)
-            return;
-        closeClicked = true;
-        GetComponent<Animator>().SetTrigger("Close");
-        Destroy(gameObject, 1.0f);
         TownScript.invClicked = false;
     }
 }
