@@ -36,14 +36,23 @@ public class CompleteRunScript : MonoBehaviour
         if (nextArea == 0 || !PayOut())
             return;
         MapScript.target = MapScript.Targets[nextArea];
+        Level.level = nextArea;
         MapScript.targetLevel = Level.Highest(nextArea);
-        SceneManager.LoadScene(2);
+        LoadScene(2);
     }
 
     public void ClickReturn()
     {
         if (PayOut())
-            SceneManager.LoadScene(1);
+            LoadScene(1);
+    }
+
+    // A window opened in battle leaves objectClicked set, and the battle's time is not away time.
+    private void LoadScene(int scene)
+    {
+        TownScript.objectClicked = false;
+        PrimaryData.dateTimeAtSceneLoad = PrimaryData.dateTimeAtSceneLoad.AddSeconds(Time.timeSinceLevelLoad);
+        SceneManager.LoadScene(scene);
     }
 
     /// <summary>

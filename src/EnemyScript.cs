@@ -1162,9 +1162,9 @@ public class EnemyScript : MonoBehaviour,IPointerDownHandler
     public void GetLoot()
     {
         // GetLoot calls setLoot with stealing true, so normal enemies always yield an item. On
-        // level 18, though, non-boss enemies set lootItem to null, and the rarity check below
-        // would then dereference null.
+        // level 18, though, non-boss enemies set lootItem to null, and then nothing is taken.
         setLoot(true);
+        if (lootItem == null) return;
         GameObject lootScript = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ChestLootPrefab") as GameObject);
         if (lootItem.rarity == 1)
         {

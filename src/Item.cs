@@ -40,13 +40,14 @@ public class Item
     }
 
     /// <summary>
-    /// A random weapon, armour or helmet. Rare and legendary items draw a prefix, legendary ones a
-    /// suffix as well; the bonus level grows with rarity (common 0-2, rare 0-5, legendary 0-8).
+    /// A random weapon, armour or helmet (of the types firstType to lastType). Rare and legendary
+    /// items draw a prefix, legendary ones a suffix as well; the bonus level grows with rarity
+    /// (common 0-2, rare 0-5, legendary 0-8).
     /// </summary>
-    public static Item RandomItem(double level, int rarity)
+    public static Item RandomItem(double level, int rarity, int firstType = 1, int lastType = 3)
     {
         System.Random r = PrimaryData.Rand;
-        int type = r.Next(1, 4);
+        int type = r.Next(firstType, lastType + 1);
         string[] names = BaseNames[type - 1];
         string prefix = rarity > 0 ? Prefixes[r.Next(Prefixes.Length)] : string.Empty;
         string suffix = rarity > 1 ? Suffixes[r.Next(Suffixes.Length)] : string.Empty;
@@ -99,9 +100,10 @@ public class Item
         return Resources.Load<Sprite>("Items/" + _name);
     }
 
+    // Skill gems and tablets are kept through warps and rebirths as well.
     public bool isEternal()
     {
-        return _prefix == "Eternal" || Imbued;
+        return _prefix == "Eternal" || Imbued || type == 1000 || type == 601;
     }
 
     public double PrefixAggroBonus()

@@ -23,9 +23,12 @@ public class MapScript : MonoBehaviour
             return;
         }
         MapScript.target = target;
-        targetLevel = Level.Highest(System.Array.IndexOf(Targets, target));
+        // PrimaryData.Start reads the area before it sets it.
+        Level.level = System.Array.IndexOf(Targets, target);
+        targetLevel = Level.Highest(Level.level);
         // Cleared here because the scene change destroys the map without closing it.
         TownScript.mapClicked = false;
+        PrimaryData.dateTimeAtSceneLoad = PrimaryData.dateTimeAtSceneLoad.AddSeconds(Time.timeSinceLevelLoad);
         SceneManager.LoadScene(2);
     }
 

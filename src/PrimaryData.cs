@@ -1120,9 +1120,11 @@ public class PrimaryData : MonoBehaviour
                 newSeconds = 2;
             if (gemBoostSecondsLeft > (60 * 60))
                 newSeconds = 3;
-            if (oldSeconds != newSeconds)
+            if (oldSeconds != newSeconds || gemBoostSecondsLeft <= 0)
                 SetBoostGems();
             SetGemBoostTime();
+            if (gemBoostSecondsLeft <= 0)
+                SetBoost();
         }
         if (boostSecondsLeft > 0)
         {
@@ -1311,7 +1313,7 @@ public class PrimaryData : MonoBehaviour
     {
         if (WheelBoost >= maxWheelBoost())
             return;
-        WheelBoost = Math.Min(WheelBoost + .1f, maxWheelBoost());
+        WheelBoost = (float)Math.Round(WheelBoost + .1f, 1);
         SetBoost();
         UpdateBoostWheel();
     }
@@ -1848,11 +1850,10 @@ public class PrimaryData : MonoBehaviour
         // The stage starts past any statue-skipped stages, except area 18.
         currentLevel = MapScript.targetLevel;
         currentSublevel = (1 + TempleTimeScript.StageSkipNumber());
-        // SetLevel runs further down, so Level.level still holds the last battle's area here.
-        if (MapScript.target == "Lake")
+        if (Level.level == 18)
             currentSublevel = 1;
 
-        if (MapScript.target == "Endless" && !loadedInBattle)
+        if (Level.level == 17 && !loadedInBattle)
             EndlessDungeonScript.TimeLastAttemptStarted = dateTimeAtSceneLoad;
 
         SetResourceText();

@@ -5,7 +5,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The four item shops share ShopPrefab: init type 1 weapon, 2 armor, 3 potion, 4 accessory.
-/// Each shop keeps its stock until its timer is due, then restocks.
+/// Each shop keeps its stock until its timer is due, then restocks. The Weapon Shop sells
+/// weapons, the Armor Shop armour and helmets.
 /// </summary>
 public class ShopScript : MonoBehaviour
 {
@@ -27,7 +28,7 @@ public class ShopScript : MonoBehaviour
             double level = TownScript.HeroesInParty().Select(h => h.Level).DefaultIfEmpty(1).Average();
             stock[shopType] = new List<Item>();
             for (int i = 0; i < StockSize; i++)
-                stock[shopType].Add(Item.RandomItem(level, 0));
+                stock[shopType].Add(shopType == 1 ? Item.RandomItem(level, 0, 1, 1) : shopType == 2 ? Item.RandomItem(level, 0, 2, 3) : Item.RandomItem(level, 0));
             timer = 3600;
         }
 
