@@ -122,6 +122,13 @@ public class BattleControlTests : GameTest
         p.ClickTopPanel(); p.ClickLeftPanel(); p.ClickRightPanel();
         foreach (string panel in new[] { "ImageLevelPanel", "LeftPanel", "RightPanel" })
             Assert.Equal("Click", GameObject.Find(panel).GetComponent<Animator>().lastTrigger);
+        // Still open when the run ends: the town's buildings open after the return.
+        p.ClickEscape(); p.ClickEscape();
+        Run(3);
+        Find<CompleteRunScript>().ClickReturn();
+        Frame(0.1f);
+        TownScript.GlobalClickBuilding("TavernPrefab");
+        Assert.True(Active("TavernPrefab(Clone)"));
     }
 
     [Fact]

@@ -37,8 +37,9 @@ public class BoostTests : GameTest
     public void SpeedAbove20BecomesAResourceBonus()
     {
         PrimaryData p = BattleWithHero("Forest");
-        PrimaryData.WheelLevel = 5; // repeated +0.1 must stop at the maximum, not one tap past it
-        for (int i = 0; i < 55; i++) p.TapIdleObject();
+        PrimaryData.WheelLevel = 5;
+        for (int i = 0; i < 50; i++) p.TapIdleObject();
+        Assert.Equal("MAX", Wheel());
         p.BoostButtonClick();
         p.StartMegaBoost(false);
         Frame(0.1f);
@@ -97,6 +98,10 @@ public class BoostTests : GameTest
         Frame(0.1f);
         p.GemBoostClick();
         Assert.Equal("All Boost Gems Active!", Ctl.Label());
+        PrimaryData.gemBoostSecondsLeft = 0.05f;
+        Frame(0.1f);
+        Assert.Equal(1.25f, PrimaryData.SpeedMultiplier);
+        Assert.Equal(.5f, Color("Gem1").r);
     }
 
     [Fact]

@@ -31,15 +31,16 @@ public class RebirthTests : GameTest
         InventoryScript.maxInventorySize = 1;
         Item mace = GateTests.New("Mace", "", 1), t1 = GateTests.New("Tablet", "Eternal", 601), t2 = GateTests.New("Tablet", "", 601), helm = GateTests.New("Helm", "", 3);
         mace.AttachedSkillGem = "Power Strike";
-        t2.Imbued = helm.Imbued = true;
+        helm.Imbued = true;
         InventoryScript.inventory.AddRange(new[] { mace, t1 });
-        StorageScript.inventory.AddRange(new[] { t2, helm, GateTests.New("Axe", "", 1) });
+        // Tablets and skill gems (as an earlier warp split them off) are kept like eternal items.
+        StorageScript.inventory.AddRange(new[] { t2, new Item("Active Skill Gem", "", "Heal", Color.white, 1000, 0), helm, GateTests.New("Axe", "", 1) });
         Rebirth();
         Assert.Equal((1500d, 60d, 0d, 1d), (P._gold.toDouble(), P._timeMana.toDouble(), P._timeManaWaiting.toDouble(), P.timesRebirthed));
         Assert.Equal((3, 1, 1, 1, true), (BuilderScript.WeaponShopLevel, BuilderScript.AlchemistLevel, BuilderScript.ManasmithLevel, TavernScript.BedQuantityLevel, ShopScript.secondsToWeaponShopUpdate <= 0));
         Assert.Equal((1, 4, false, -1), (P.highestForestLevel, P.highestDragonLevel, P.forestSubBossBeaten, AlternateTimeline.currentTimelineA));
         Assert.Equal(new[] { t1 }, InventoryScript.inventory);
-        Assert.Equal("Power Strike2|Tablet2|Helm2", string.Join("|", StorageScript.inventory.Select(i => (i.type == 1000 ? i._suffix : i._name) + i.location)));
+        Assert.Equal("Power Strike2|Tablet2|Heal2|Helm2", string.Join("|", StorageScript.inventory.Select(i => (i.type == 1000 ? i._suffix : i._name) + i.location)));
         Assert.Empty(TavernScript.Heroes);
         Assert.Null(P.hero1 ?? TrainingScript.hero1);
         Assert.True(File.Exists(Path.Combine(saveDir, "save1.json")));

@@ -87,6 +87,17 @@ public class TownButtonsTests : GameTest
         }
         Town.ClickBuilding("AccessoryShop");
         Assert.Equal("Accessory Shop", Texts("ShopPrefab(Clone)/TextName").Single());
+        Close();
+        // The Weapon Shop stocks weapons, the Armor Shop armour and helmets.
+        PrimaryData.Rand = new FixedRandom(0.5);
+        BuilderScript.WeaponShopLevel = BuilderScript.ArmorShopLevel = 1;
+        ShopScript.secondsToWeaponShopUpdate = ShopScript.secondsToArmorShopUpdate = 0;
+        foreach (string shop in new[] { "WeaponShop", "ArmorShop" })
+        {
+            Town.ClickBuilding(shop);
+            Assert.Equal(shop == "WeaponShop" ? "Axe" : "Cerberus' Collar", Texts("ListItemPrefab(Clone)/Text").Distinct().Single());
+            Close();
+        }
     }
 
     [Fact]

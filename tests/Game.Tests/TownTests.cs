@@ -113,6 +113,29 @@ public class TownTests : GameTest, IDisposable
         Assert.Equal(PrimaryData._gold.StringVersionC(), Texts("Gold/Text")[0]);
     }
 
+    // Each scene's time, spent on the clock too, must not come back as away time in the next scene.
+    [Fact]
+    public void TimeSpentInTheTownOrABattleIsNotAwayTimeAfterTheSceneChanges()
+    {
+        TownWithHero();
+        PrimaryData.dateTimeAtSceneLoad = DateTime.Now.AddSeconds(-75);
+        EngineHost.Run(75);
+        Find<TownScript>().ClickLeaveTown();
+        Find<MapScript>().ClickArea("Forest");
+        EngineHost.Frame(0.1f);
+        EngineHost.Pause(true); EngineHost.Pause(false);
+        Assert.Empty(Shown("IdleTextPrefab", "Title"));
+        PrimaryData battle = Find<PrimaryData>();
+        PrimaryData.dateTimeAtSceneLoad = DateTime.Now.AddSeconds(-75);
+        EngineHost.Run(75);
+        battle.ClickEscape(); battle.ClickEscape();
+        EngineHost.Run(3);
+        Find<CompleteRunScript>().ClickReturn();
+        EngineHost.Frame(0.1f);
+        EngineHost.Pause(true); EngineHost.Pause(false);
+        Assert.Empty(Shown("IdleTextPrefab", "Title"));
+    }
+
     [Fact]
     public void ReturnFromFirstRunCongratulatesGivesGemsAndSaves()
     {
