@@ -108,7 +108,7 @@ namespace UnityEngine
             c.SetActiveQuiet(g.activeSelf);
             var t = (RectTransform)c.transform;
             var from = (RectTransform)g.transform;
-            t.localPosition = from.localPosition; t.localScale = from.localScale; t.rotation = from.rotation;
+            t.localPosition = from.localPosition; t.localScale = from.localScale;
             t.anchoredPosition = from.anchoredPosition; t.sizeDelta = from.sizeDelta;
             if (parent != null) t.SetParent(parent, false);
             foreach (var k in g.components.Skip(1))
@@ -202,10 +202,10 @@ namespace UnityEngine
             Engine.Frame(dt);
             Engine.ThrowErrors();
         }
-        // Frames of step seconds; a script's first exception is rethrown after the last frame.
-        public static void Run(float seconds, float step = 0.1f)
+        // Frames of 0.1 seconds; a script's first exception is rethrown after the last frame.
+        public static void Run(float seconds)
         {
-            for (float t = 0; t < seconds - 1e-4f; t += step) Engine.Frame(step);
+            for (float t = 0; t < seconds - 1e-4f; t += 0.1f) Engine.Frame(0.1f);
             Engine.ThrowErrors();
         }
         // OnApplicationPause(paused) to every active MonoBehaviour.

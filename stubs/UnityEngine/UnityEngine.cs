@@ -1,5 +1,5 @@
-// Stands in for the Unity engine (namespace UnityEngine). This is not the real engine: a small plain-C# host,
-// see shared/DESIGN.md "Rules of the Unity stand-in". The frame loop and scene list live in Host.cs.
+// Stands in for the Unity engine (namespace UnityEngine). This is not the real engine: a small plain-C# host.
+// The frame loop and scene list live in Host.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,7 +24,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object o) { return o is Object b ? this == b : o == null && destroyed; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
@@ -36,7 +35,7 @@ namespace UnityEngine
         {
             T c = (T)Engine.Clone(o, null);
             Transform t = c is GameObject g ? g.transform : (c as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
+            if (t != null) t.position = position;
             return c;
         }
         public static void Destroy(Object o, float t = 0) { Engine.Destroy(o, t); }
@@ -88,7 +87,7 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get; private set; } = true;
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get { return activeSelf && (transform.parent == null ? Engine.roots.Contains(this) : transform.parent.gameObject.activeInHierarchy); }
         }
@@ -139,11 +138,10 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         Transform parentT;
-        public Vector3 localPosition;
+        internal Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion rotation = Quaternion.identity;
 
-        public Transform parent { get { return parentT; } set { SetParent(value); } }
+        internal Transform parent { get { return parentT; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public Vector3 position
@@ -152,7 +150,6 @@ namespace UnityEngine
             set { localPosition = parentT == null ? value : value - parentT.position; }
         }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
             Vector3 world = position;
@@ -163,7 +160,7 @@ namespace UnityEngine
             Engine.Wake(gameObject);
         }
 
-        public void Rotate(float x, float y, float z) { rotation = rotation * Quaternion.Euler(x, y, z); }
+        public void Rotate(float x, float y, float z) { }
 
         // The child of that name (path parts split by '/'), active or not; created where missing.
         public Transform Find(string n)
@@ -278,29 +275,15 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public static Vector3 one { get { return new Vector3(1, 1, 1); } }
+        internal static Vector3 one { get { return new Vector3(1, 1, 1); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator *(Vector3 v, float f) { return new Vector3(v.x * f, v.y * f, v.z * f); }
     }
 
+    // Nothing reads an object's rotation: Euler, Instantiate and Transform.Rotate take one and drop it.
     public struct Quaternion
     {
-        public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-        public static Quaternion operator *(Quaternion a, Quaternion b)
-        {
-            return new Quaternion(a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-                                  a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-        }
-        static Quaternion Axis(float deg, float ax, float ay, float az)
-        {
-            double h = deg * Math.PI / 360, s = Math.Sin(h);
-            return new Quaternion((float)(ax * s), (float)(ay * s), (float)(az * s), (float)Math.Cos(h));
-        }
-        // Unity's order: z, then x, then y.
-        public static Quaternion Euler(float x, float y, float z) { return Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1); }
+        public static Quaternion Euler(float x, float y, float z) { return new Quaternion(); }
     }
 
     public struct Color
@@ -318,7 +301,6 @@ namespace UnityEngine
         public static Color magenta { get { return new Color(1, 0, 1); } }
         public static bool operator ==(Color p, Color q) { return p.r == q.r && p.g == q.g && p.b == q.b && p.a == q.a; }
         public static bool operator !=(Color p, Color q) { return !(p == q); }
-        public static Color operator *(Color c, float f) { return new Color(c.r * f, c.g * f, c.b * f, c.a * f); }
         public override bool Equals(object o) { return o is Color c && this == c; }
         public override int GetHashCode() { return (r, g, b, a).GetHashCode(); }
     }
