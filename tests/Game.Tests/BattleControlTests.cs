@@ -7,17 +7,6 @@ using static UnityEngine.EngineHost;
 // Issue 6: the battle scene's buttons.
 public class BattleControlTests : GameTest
 {
-    // TownWithHero, the town-side setup, then a battle in the Forest.
-    internal static PrimaryData BattleAfter(System.Action setup)
-    {
-        TownWithHero();
-        setup();
-        Find<TownScript>().ClickLeaveTown();
-        Find<MapScript>().ClickArea("Forest");
-        Frame(0.1f);
-        return Find<PrimaryData>();
-    }
-
     // Runs frames until a hero's manual turn shows its buttons.
     internal static HeroScript HeroTurn()
     {
@@ -63,7 +52,7 @@ public class BattleControlTests : GameTest
     [Fact]
     public void LevelArrowsChangeLevelAndHideFor8Seconds()
     {
-        PrimaryData p = BattleAfter(() => PrimaryData.highestForestLevel = 10);
+        PrimaryData p = BattleWithHero("Forest", () => PrimaryData.highestForestLevel = 10);
         Assert.False(Active("ImageNextLevel"));
         EnemyScript old = Battle.enemies[0];
         p.ClickLevelLeft();
@@ -150,7 +139,7 @@ public class BattleControlTests : GameTest
     [Fact]
     public void Timeline5TintsGreenAndPoisonsTheParty()
     {
-        BattleAfter(() => AlternateTimeline.timelineA = new AlternateTimeline(5));
+        BattleWithHero("Forest", () => AlternateTimeline.timelineA = new AlternateTimeline(5));
         Color c = GameObject.Find("TimelineOverlay").GetComponent<Image>().color;
         Assert.Equal(new[] { .25f, .75f, .25f, .4f }, new[] { c.r, c.g, c.b, c.a });
         Assert.True(Battle.heroes[0].hasStatusEffect(2));

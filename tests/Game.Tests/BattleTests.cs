@@ -13,18 +13,6 @@ public class FixedRandom : System.Random
 
 public abstract class BattleTest : GameTest
 {
-    /// <summary>The town with the hired hero, a seeded Rand, setup, then the map's area (Start has run).</summary>
-    protected static PrimaryData Fight(string area, System.Action setup = null)
-    {
-        TownWithHero();
-        PrimaryData.Rand = new System.Random(1);
-        setup?.Invoke();
-        Find<TownScript>().ClickLeaveTown();
-        Find<MapScript>().ClickArea(area);
-        EngineHost.Frame(0.1f);
-        return Find<PrimaryData>();
-    }
-
     protected static HeroScript Hero(HeroData d = null) { return Object.FindObjectsOfType<HeroScript>().First(h => h.heroData == (d ?? PrimaryData.hero1)); }
 
     protected static void KillAll() { foreach (EnemyScript e in Battle.livingEnemies()) e.DamageEnemy(new IdleNumber(1e15), new ElementalTrait(1), Hero()); }
@@ -47,7 +35,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void MapAreaStartsTheBattleAtTheHighestLevel()
     {
-        PrimaryData battle = Fight("Forest", () => PrimaryData.highestForestLevel = 3);
+        PrimaryData battle = BattleWithHero("Forest", () => PrimaryData.highestForestLevel = 3);
         Assert.Equal("Forest, Lvl 3.1", Location());
         Assert.Equal(new[] { 1, 10, 10, 3 }, new[] { Level.level, Level.sublevelsPerLevel, Level.totalLevels, Level.currentHighest });
         Assert.Equal("20/20", Texts("Hero1(Clone)/HealthText").Single());
@@ -59,7 +47,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void OnlyTheLakeIgnoresTheStageSkipStatueWhateverTheLastArea()
     {
-        Fight("Forest", () => PrimaryData.StatueLevelSkip = 2);
+        BattleWithHero("Forest", () => PrimaryData.StatueLevelSkip = 2);
         Assert.Equal("Forest, Lvl 1.3", Location());
         MapScript map = new GameObject("Map").AddComponent<MapScript>();
         map.ClickArea("Lake");
@@ -74,7 +62,7 @@ public class BattleTests : BattleTest
     public void SurprisedEnemiesLetTheHeroActFirstAndPressingAnEnemyAttacksIt()
     {
         // The agility statue moves 0.1 from the ambush chance (0.15) to the surprise chance (0.08).
-        Fight("Forest", () => { PrimaryData.Rand = new FixedRandom(0.12); PrimaryData.StatueLevelAgility = 50; });
+        BattleWithHero("Forest", () => { PrimaryData.Rand = new FixedRandom(0.12); PrimaryData.StatueLevelAgility = 50; });
         Assert.Contains("Surprise Attack!", Texts("TempLabel(Clone)"));
         EngineHost.Run(1);
         Assert.True(Battle.CurrentState == 2 && Hero().buttonsOn);
@@ -86,7 +74,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void MassiveQuickStrikeWeaponHitsEveryEnemyTwice()
     {
-        Fight("Forest", () => { PrimaryData.highestForestLevel = 6; PrimaryData.Rand = new FixedRandom(0.5);
+        BattleWithHero("Forest", () => { PrimaryData.highestForestLevel = 6; PrimaryData.Rand = new FixedRandom(0.5);
             PrimaryData.hero1.weapon = new Item("Sword", "Massive", "Quick Strike", Color.white, 1, 1); });
         Battle.CurrentHero = Hero();
         Hero().ShowButtons();
@@ -98,7 +86,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void BeatingTheLastStageAdvancesTheLevelPastTheSkippedStagesAfterOneSecond()
     {
-        Fight("Forest", () => PrimaryData.StatueLevelSkip = 2);
+        BattleWithHero("Forest", () => PrimaryData.StatueLevelSkip = 2);
         PrimaryData.currentSublevel = 10;
         KillAll();
         EngineHost.Run(2.2f); // 1 s fade-in, then 1 s to the next group
@@ -112,7 +100,7 @@ public class BattleTests : BattleTest
     public void TheLastStageIsAMiniBossOrOnLevel10AMajorBossThatPausesAuto()
     {
         // Nine statue-skipped stages: each level starts on its last stage.
-        PrimaryData battle = Fight("Forest", () => { PrimaryData.highestForestLevel = 9; PrimaryData.StatueLevelSkip = 9;
+        PrimaryData battle = BattleWithHero("Forest", () => { PrimaryData.highestForestLevel = 9; PrimaryData.StatueLevelSkip = 9;
             PrimaryData.hero1.Level = 1000; Settings.BossPause = true; });
         Assert.True(Battle.enemies.Single().isMiniBoss);
         Battle.enemies[0].currentHealth = new IdleNumber(1e15);
@@ -128,7 +116,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void KillsFillTheRunPoolsAndTheLeftPanel()
     {
-        Fight("Forest", () => PrimaryData.Rand = new FixedRandom(0.5));
+        BattleWithHero("Forest", () => PrimaryData.Rand = new FixedRandom(0.5));
         KillAll();
         EnemyScript e = Battle.enemies[0];
         Assert.Equal(new[] { 1, e.gold.toDouble(), e.xpReward }, new[] { Stats.TotalKills, PrimaryData._currentRunGold.toDouble(), PrimaryData.hero1.currentRunXP.toDouble() });
@@ -142,7 +130,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void AllHeroesDownEndsTheRunAndReturnPaysThePoolsIntoTheTown()
     {
-        Fight("Forest");
+        BattleWithHero("Forest");
         KillAll();
         double gold = PrimaryData._currentRunGold.toDouble(), xp = PrimaryData.hero1.currentRunXP.toDouble();
         Die(Hero());
@@ -157,7 +145,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void TheMajorBossCompletesTheAreaAndAutoNextAreaGoesOn()
     {
-        Fight("Forest", () => { PrimaryData.highestForestLevel = 10; PrimaryData.StatueLevelSkip = 9; Settings.AutoNextArea = true; });
+        BattleWithHero("Forest", () => { PrimaryData.highestForestLevel = 10; PrimaryData.StatueLevelSkip = 9; Settings.AutoNextArea = true; });
         KillAll();
         EngineHost.Run(1);
         Assert.Equal("Area completed!!", Texts("TextResult")[0]);
@@ -171,7 +159,7 @@ public class BattleTests : BattleTest
     public void LevelsFirstStageAutosavesPastTheSkippedStagesAndTheSaveResumesTheBattle()
     {
         HeroData second = null;
-        Fight("Forest", () => { PrimaryData.highestForestLevel = 2; PrimaryData.StatueLevelSkip = 1; second = SecondHero(); });
+        BattleWithHero("Forest", () => { PrimaryData.highestForestLevel = 2; PrimaryData.StatueLevelSkip = 1; second = SecondHero(); });
         PrimaryData.currentSublevel = 10;
         Die(Hero(second));
         KillAll();
@@ -188,7 +176,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void ResumingAPausedBattleAddsTheAwayTimeToTheRunPools()
     {
-        Fight("Forest");
+        BattleWithHero("Forest");
         EngineHost.Pause(true);
         TownScript.pauseTime = System.DateTime.Now.AddHours(-1);
         EngineHost.Pause(false);
@@ -199,7 +187,7 @@ public class BattleTests : BattleTest
     [Fact]
     public void ASaveLoadedInALakeBattleGetsTheIdleRewardsOfTheNearestAreasFoe()
     {
-        Fight("Lake");
+        BattleWithHero("Lake");
         new SaveData().Save();
         string file = Path.Combine(saveDir, "save1.json");
         var save = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file));

@@ -102,7 +102,7 @@ public class BoostTests : GameTest
     [Fact]
     public void MegaBoostJewelFromTheStoreBoostsTenMinutesOnce()
     {
-        Ctl.BattleAfter(() =>
+        BattleWithHero("Forest", () =>
         {
             Find<TownScript>().ClickIAPStore();
             Frame(0.1f);

@@ -6,7 +6,7 @@ public class EnemyTests : BattleTest
 {
     static EnemyScript Foe(double roll = 0.5, int level = 1, string area = "Forest")
     {
-        Fight(area, () => { PrimaryData.Rand = new FixedRandom(roll); PrimaryData.highestForestLevel = level; });
+        BattleWithHero(area, () => { PrimaryData.Rand = new FixedRandom(roll); PrimaryData.highestForestLevel = level; });
         return Battle.enemies[0];
     }
 
@@ -110,7 +110,7 @@ public class EnemyTests : BattleTest
     public void AKillCountsOnceSplitsTheXPAndEndsTheStage()
     {
         HeroData second = null;
-        Fight("Forest", () => second = SecondHero());
+        BattleWithHero("Forest", () => second = SecondHero());
         EnemyScript e = Battle.enemies.Single();
         e.xpReward = 10;
         Hit(e, 1e9, 1);

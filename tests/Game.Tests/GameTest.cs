@@ -79,14 +79,28 @@ public abstract class GameTest : IDisposable
         EngineHost.Run(1.5f);
     }
 
-    /// <summary>TownWithHero, then the map and a battle in the given area (Start has run).</summary>
-    protected static PrimaryData BattleWithHero(string area)
+    /// <summary>TownWithHero, a seeded Rand, the town-side setup, then the map and a battle in the given area (Start has run).</summary>
+    protected static PrimaryData BattleWithHero(string area, Action setup = null)
     {
         TownWithHero();
+        PrimaryData.Rand = new System.Random(1);
+        setup?.Invoke();
         Find<TownScript>().ClickLeaveTown();
         Find<MapScript>().ClickArea(area);
         EngineHost.Frame(0.1f);
         return Find<PrimaryData>();
+    }
+
+    /// <summary>A run in the Forest ended by escaping, then the run-end window's return to the town.</summary>
+    protected static void RunAndReturn(Action inBattle = null)
+    {
+        PrimaryData battle = BattleWithHero("Forest");
+        inBattle?.Invoke();
+        battle.ClickEscape();
+        battle.ClickEscape();
+        EngineHost.Run(3);
+        Find<CompleteRunScript>().ClickReturn();
+        EngineHost.Frame(0.1f);
     }
 
     /// <summary>A second session of the game on the same save folder: the scene is rebuilt and the save loaded.</summary>

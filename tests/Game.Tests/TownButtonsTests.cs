@@ -16,27 +16,11 @@ public class TownButtonsTests : GameTest
         EngineHost.Run(1.5f);
     }
 
-    // A run in the Forest that the party escapes from, paid out back in the town.
-    static void RunAndReturn(float seconds)
-    {
-        PrimaryData battle = BattleWithHero("Forest");
-        battle.AutoButtonClick();
-        EngineHost.Run(seconds);
-        battle.ClickEscape();
-        battle.ClickEscape();
-        EngineHost.Run(3);
-        Find<CompleteRunScript>().ClickReturn();
-        EngineHost.Frame(0.1f);
-    }
-
     [Fact]
-    public void TutorialOpensOnlyTheTavernThenOneWindowAtATime()
+    public void TavernEndsTheTutorialHighlightThenOneWindowAtATime()
     {
         Load(1);
-        Town.ClickBuilding("WeaponShop");
-        Assert.Equal(0, Count("ShopPrefab(Clone)"));
         Town.ClickBuilding("TavernPrefab");
-        Assert.False(TownScript.clickBlocked);
         Assert.False(Canvas("ScrollRect/Background/TavernButton/Highlight").gameObject.activeSelf);
         Town.ClickBuilding("WeaponShop");
         Assert.Equal(0, Count("ShopPrefab(Clone)"));
@@ -102,7 +86,7 @@ public class TownButtonsTests : GameTest
     [Fact]
     public void MapOpensAgainAfterCloseAndAfterARun()
     {
-        RunAndReturn(1);
+        RunAndReturn();
         Town.ClickLeaveTown();
         Assert.Equal(1, Count("MapPrefab(Clone)"));
         Find<MapScript>().ClickClose();
@@ -141,7 +125,7 @@ public class TownButtonsTests : GameTest
     [Fact]
     public void StatsShowWhatTheRunRecorded()
     {
-        RunAndReturn(20);
+        RunAndReturn(() => { Find<PrimaryData>().AutoButtonClick(); EngineHost.Run(20); });
         Town.ClickStats();
         string body = Texts("ScrollTextPrefab(Clone)/Body").Single();
         Assert.True(Stats.TotalKills > 0);

@@ -15,18 +15,6 @@ public class TownTests : GameTest, IDisposable
         Dispose();
     }
 
-    // A run in the Forest ended by escaping, then the run-end window's return to the town.
-    static void RunAndReturn(Action inBattle = null)
-    {
-        PrimaryData battle = BattleWithHero("Forest");
-        inBattle?.Invoke();
-        battle.ClickEscape();
-        battle.ClickEscape();
-        EngineHost.Run(3);
-        Find<CompleteRunScript>().ClickReturn();
-        EngineHost.Frame(0.1f);
-    }
-
     void EditSave(Action<JsonObject> edit)
     {
         string path = Path.Combine(saveDir, "save1.json");
@@ -187,18 +175,24 @@ public class TownTests : GameTest, IDisposable
     [Fact]
     public void AMetAchievementRaisesTheMarkOnceAndAllGold()
     {
-        Load(1);
-        GameObject mark = Town("AchievementsButton").Find("Exclam").gameObject;
-        mark.SetActive(false);
-        Stats.TotalKills = 100;
-        AchievementsScript.OtherAchievementCheck(); // as PostStart calls them
-        AchievementsScript.SetMultipliers();
-        Assert.True(mark.activeSelf);
-        Assert.Equal(1.05, TempleTimeScript.StatueGoldMultiplier(0), 6);
-        Assert.Equal(0.05f, Settings.BoostBonus());
-        mark.SetActive(false);
-        AchievementsScript.OtherAchievementCheck();
-        Assert.False(mark.activeSelf);
+        PrimaryData battle = BattleWithHero("Forest", () =>
+        {
+            GameObject mark = Town("AchievementsButton").Find("Exclam").gameObject;
+            mark.SetActive(false);
+            Stats.TotalKills = 100;
+            Find<TownScript>().PostStart(); // as each start of the town runs it
+            Assert.True(mark.activeSelf);
+            mark.SetActive(false);
+            Find<TownScript>().PostStart();
+            Assert.False(mark.activeSelf);
+            PrimaryData.Rand = new FixedRandom(0.5); // a kill drops gold
+        });
+        EnemyScript e = Battle.enemies[0];
+        e.DamageEnemy(new IdleNumber(1e15), new ElementalTrait(1), null);
+        // Without a milestone the kill pays the enemy's gold (BattleTests.KillsFillTheRunPoolsAndTheLeftPanel).
+        Assert.Equal(e.gold.toDouble() * 1.05, PrimaryData._currentRunGold.toDouble(), 6);
+        battle.StartBoost();
+        Assert.Equal(1.05 + (IdleTime.IsChristmas() ? 1 : 0), battle.BaseBoost(), 6);
     }
 
     // Rules (issue 3): away time, the party on return, the story order, timeline effects.
