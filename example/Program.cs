@@ -1,4 +1,4 @@
-// The example host: does Unity's part (see shared/DESIGN.md "Example host"). It builds each scene's root,
+// The example host: does Unity's part (see README.md). It builds each scene's root,
 // runs frames, presses buttons named on standard input and prints the Texts that changed (the screen).
 using System;
 using System.Collections.Generic;
