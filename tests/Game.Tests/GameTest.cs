@@ -91,10 +91,10 @@ public abstract class GameTest : IDisposable
         return Find<PrimaryData>();
     }
 
-    /// <summary>A run in the Forest ended by escaping, then the run-end window's return to the town.</summary>
-    protected static void RunAndReturn(Action inBattle = null)
+    /// <summary>A run in the Forest (after the town-side setup) ended by escaping, then the run-end window's return to the town.</summary>
+    protected static void RunAndReturn(Action inBattle = null, Action setup = null)
     {
-        PrimaryData battle = BattleWithHero("Forest");
+        PrimaryData battle = BattleWithHero("Forest", setup);
         inBattle?.Invoke();
         battle.ClickEscape();
         battle.ClickEscape();

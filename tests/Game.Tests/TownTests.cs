@@ -105,21 +105,13 @@ public class TownTests : GameTest, IDisposable
     [Fact]
     public void TimeSpentInTheTownOrABattleIsNotAwayTimeAfterTheSceneChanges()
     {
-        TownWithHero();
-        PrimaryData.dateTimeAtSceneLoad = DateTime.Now.AddSeconds(-75);
-        EngineHost.Run(75);
-        Find<TownScript>().ClickLeaveTown();
-        Find<MapScript>().ClickArea("Forest");
-        EngineHost.Frame(0.1f);
-        EngineHost.Pause(true); EngineHost.Pause(false);
-        Assert.Empty(Shown("IdleTextPrefab", "Title"));
-        PrimaryData battle = Find<PrimaryData>();
-        PrimaryData.dateTimeAtSceneLoad = DateTime.Now.AddSeconds(-75);
-        EngineHost.Run(75);
-        battle.ClickEscape(); battle.ClickEscape();
-        EngineHost.Run(3);
-        Find<CompleteRunScript>().ClickReturn();
-        EngineHost.Frame(0.1f);
+        Action spend75Seconds = () => { PrimaryData.dateTimeAtSceneLoad = DateTime.Now.AddSeconds(-75); EngineHost.Run(75); };
+        RunAndReturn(() =>
+        {
+            EngineHost.Pause(true); EngineHost.Pause(false);
+            Assert.Empty(Shown("IdleTextPrefab", "Title"));
+            spend75Seconds();
+        }, spend75Seconds);
         EngineHost.Pause(true); EngineHost.Pause(false);
         Assert.Empty(Shown("IdleTextPrefab", "Title"));
     }
