@@ -28,7 +28,7 @@ public class ShopScript : MonoBehaviour
             double level = TownScript.HeroesInParty().Select(h => h.Level).DefaultIfEmpty(1).Average();
             stock[shopType] = new List<Item>();
             for (int i = 0; i < StockSize; i++)
-                stock[shopType].Add(shopType == 1 ? Item.RandomItem(level, 0, 1, 1) : shopType == 2 ? Item.RandomItem(level, 0, 2, 3) : Item.RandomItem(level, 0));
+                stock[shopType].Add(Item.RandomItem(level, 0, shopType == 2 ? 2 : 1, shopType == 1 ? 1 : 3));
             timer = 3600;
         }
 
