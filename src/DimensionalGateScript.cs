@@ -352,6 +352,8 @@ public class DimensionalGateScript : MonoBehaviour {
 		BuilderScript.JewelerLevel = PrimaryData.StatueLevelConstruction;
         if (PrimaryData.StatueLevelConstruction > 1)
             BuilderScript.ManasmithLevel = 1;
+        else
+            BuilderScript.ManasmithLevel = 0;
         if (PrimaryData.StatueLevelConstruction > 2)
             BuilderScript.AlchemistLevel = 1;
         else

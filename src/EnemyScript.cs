@@ -1114,7 +1114,7 @@ public class EnemyScript : MonoBehaviour,IPointerDownHandler
 						PrimaryData.currentRunCommon.Add (lootItem);
 					}
 					if (!PrimaryData.dataMode) {
-						lootScript.transform.SetParent (transform, false);
+						lootScript.transform.SetParent (GameObject.Find ("Canvas").transform, false);
 						lootScript.transform.position = gameObject.transform.position;
 						lootScript.GetComponent<Animator> ().speed = PrimaryData.SpeedMultiplier;
 					}

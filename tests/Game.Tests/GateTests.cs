@@ -157,6 +157,13 @@ public class GateTests : GameTest
         Assert.Equal(new[] { kept, kept }, TavernScript.Heroes.Append(P.hero1));
         Assert.True(File.Exists(Path.Combine(saveDir, "save1.json")));
         Assert.Equal("A New Dimension", Texts("StoryPrefab(Clone)/Title")[0]);
+        // Without the Construction statue's second level, a warp takes the Manasmith away again.
+        P._ascensionTokensPending = 1;
+        P.StatueLevelConstruction = 0;
+        Open().ClickYes();
+        EngineHost.Run(1.1f);
+        Find<DimensionalGateScript>().ClickYesYes();
+        Assert.Equal((3d, 0), (P.highestDimension, BuilderScript.ManasmithLevel));
     }
 
     [Fact]

@@ -66,8 +66,9 @@ public class RebirthTests : GameTest
         a.ai.UseSkill = false;
         Item axe = a.weapon = GateTests.New("Axe", "", 1), mail = a.armor = GateTests.New("Chainmail", "Eternal", 2);
         axe.AttachedSkillGem = "Power Strike";
+        BuilderScript.ManasmithLevel = 1; // the Construction statue is at 0, so the Manasmith goes
         Rebirth();
-        Assert.Equal((1d, 10d, 0d, 22d, 1d), (a.Level, a.TP, a.currentXP.toDouble(), a.maxHealth.toDouble(), b.Level));
+        Assert.Equal((1d, 10d, 0d, 22d, 1d, 0), (a.Level, a.TP, a.currentXP.toDouble(), a.maxHealth.toDouble(), b.Level, BuilderScript.ManasmithLevel));
         Assert.Equal((false, axe, "Power Strike", mail, 0), (a.ai.UseSkill, a.weapon, axe.AttachedSkillGem, a.armor, mail.bonusLevel));
         Assert.Equal(new[] { a, b, a, b }, TavernScript.Heroes.Append(P.hero1).Append(P.hero2));
     }
